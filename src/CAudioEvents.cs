@@ -19,7 +19,10 @@ public class CAudioEvents : MonoBehaviour
 
      public void StartAllSoundsMuted()
     {
-     
+        foreach (Sound s in CAudioManager.instance.sounds)
+        {
+            CAudioManager.instance.Play(s.name, true);
+        }
     }
     public void StartLostParam()
     {

@@ -505,6 +505,7 @@ namespace GGJ21 {
     public class CConstants {
         // Tags
         public const string TAG_DISTRACTION = "Distraction";
+        public const string TAG_GOAL = "Goal";
     }
 }
 ///Scripts/CDetectCollision.cs

@@ -290,7 +290,10 @@ namespace UnityEngine {
                     IEnumerable<string> fields = component.GetType()
                         .GetFields(BindingFlags.Instance | BindingFlags.Public)
                         .Where(f => f.DeclaringType.Namespace != "UnityEngine" || f.DeclaringType == component.GetType())
-                        .Select(f => f.Name + "=" + Format(f.GetValue(component)));
+                        .Select(f => f.Name + "=" + Format(f.GetValue(component)))
+                        .Concat(component.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly)
+                            .Where(p => p.CanWrite && p.GetIndexParameters().Length == 0)
+                            .Select(p => p.Name + "=" + Format(p.GetValue(component))));
                     text.Append("  " + component.GetType().Name + " " + string.Join(" ", fields) + "\n");
                 }
             }

@@ -94,7 +94,7 @@ namespace GGJ21.Tests {
 
         [Fact]
         public void FadeFromBlackOrWhiteHidesTheImageWhenDoneOrSuspended() {
-            Image image = FindAll<Transform>().First(t => t.name == "Image").GetComponent<Image>();
+            Image image = FadeImage();
             CLevelHandler.Inst.FadeFromBlack(1);
             Assert.True(image.enabled);
             Run("wait 1.1");

@@ -46,16 +46,22 @@ namespace GGJ21.Tests {
             return Engine.Live<T>().ToArray();
         }
 
+        /// The full-screen image of the level handler's fades.
+        protected static UnityEngine.UI.Image FadeImage() {
+            return FindAll<Transform>().First(t => t.name == "Image").GetComponent<UnityEngine.UI.Image>();
+        }
+
         protected static AudioSource Source(string sound) {
             return Array.Find(CAudioManager.instance.sounds, s => s.name == sound).source;
         }
 
-        /// The Game scene after its first frame; the enemy is put away unless asked for, and
+        /// The Game scene after its first two frames, the minions started; the enemy is put away unless asked for, and
         /// minions only wander off when a test lets them.
         protected static CPlayer InGame(bool withEnemy = false) {
             Engine.LoadScene("Game");
             Scenes.MinionParams.ProbabilityWander = -1;
             Find<CEnemy>().gameObject.SetActive(withEnemy);
+            Engine.Step();
             Engine.Step();
             return Find<CPlayer>();
         }

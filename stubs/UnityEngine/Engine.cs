@@ -98,9 +98,9 @@ namespace UnityEngine {
                     Send(behaviour, "Start");
                 }
             }
-            SendToStarted("FixedUpdate");
+            SendToStarted(Live<MonoBehaviour>(), "FixedUpdate");
             Triggers();
-            SendToStarted("Update");
+            SendToStarted(Live<MonoBehaviour>(), "Update");
             foreach (NavMeshAgent agent in Live<NavMeshAgent>()) {
                 agent.Move(Time.deltaTime);
             }
@@ -124,8 +124,9 @@ namespace UnityEngine {
             return !behaviour.destroyed && behaviour.enabled && behaviour.gameObject.activeInHierarchy;
         }
 
-        private static void SendToStarted(string message, params object[] args) {
-            foreach (MonoBehaviour behaviour in Live<MonoBehaviour>()) {
+        /// Sends to those that have started and are still live when their turn comes.
+        private static void SendToStarted(IEnumerable<MonoBehaviour> behaviours, string message, params object[] args) {
+            foreach (MonoBehaviour behaviour in behaviours.ToArray()) {
                 if (behaviour.started && IsLive(behaviour)) {
                     Send(behaviour, message, args);
                 }
@@ -183,16 +184,8 @@ namespace UnityEngine {
         }
 
         private static void SendTrigger(Collider a, Collider b, string message) {
-            foreach (MonoBehaviour behaviour in a.gameObject.components.OfType<MonoBehaviour>().ToArray()) {
-                if (behaviour.started && IsLive(behaviour)) {
-                    Send(behaviour, message, b);
-                }
-            }
-            foreach (MonoBehaviour behaviour in b.gameObject.components.OfType<MonoBehaviour>().ToArray()) {
-                if (behaviour.started && IsLive(behaviour)) {
-                    Send(behaviour, message, a);
-                }
-            }
+            SendToStarted(a.gameObject.components.OfType<MonoBehaviour>(), message, b);
+            SendToStarted(b.gameObject.components.OfType<MonoBehaviour>(), message, a);
         }
 
         /// Runs the routine up to its first yield at once, as Unity does.

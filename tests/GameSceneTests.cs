@@ -8,7 +8,7 @@ using Xunit;
 
 namespace GGJ21.Tests {
     public class GameSceneTests : GameTest {
-        private const int FOLLOW_PLAYER = 1, GO_EAT = 2, WAIT_EVENT = 5, WANDER = 7, SCARED = 8, STUNNED = 9, DIE = 10;
+        private const int FOLLOW_PLAYER = 1, GO_EAT = 2, EATING = 3, WAIT_EVENT = 5, WANDER = 7, SCARED = 8, STUNNED = 9, DIE = 10;
 
         [Fact]
         public void GameStartsFadingInWithTwoMinionsBesideThePlayerAndTheMusic() {
@@ -146,13 +146,16 @@ namespace GGJ21.Tests {
             CMinion[] minions = Minions();
             minions[0].currentHealth = 90;
             player.Seeds = 1;
-            Run("key F", "mouse 360 280", "click 0", "wait 0.1");
+            Run("axis 1 -1", "wait 0.7", "axis 0 0", "key F", "mouse 360 240", "click 0", "wait 0.1");
             Assert.All(minions, m => Assert.Equal(GO_EAT, m.State));
+            Run("wait 0.8");
+            Assert.All(minions, m => Assert.Equal(EATING, m.State));
 
-            Run("wait 5");
+            Run("wait 4");
             Assert.Null(Find<CFood>());
             Assert.Equal(100f, minions[0].currentHealth);
             Assert.Contains(minions, m => m.currentStrength == 35);
+            Assert.All(minions, m => Assert.Equal(FOLLOW_PLAYER, m.State));
         }
 
         [Fact]
@@ -161,16 +164,19 @@ namespace GGJ21.Tests {
             CMinion minion = Minions()[0];
             CDistraction[] distractions = FindAll<CDistraction>();
 
+            // The player leads the minions past the attract distraction: they go to it, wait there, then follow again.
+            Run("axis 1 0", "wait 2", "axis 0 -1", "wait 2.4", "axis 0 0");
+            Assert.All(Minions(), m => {
+                Assert.Equal(WAIT_EVENT, m.State);
+                Assert.InRange(Vector3.Distance(m.transform.position, distractions[0].transform.position), 0, 1.6f);
+            });
+            Run("wait 2.1");
+            Assert.All(Minions(), m => Assert.Equal(FOLLOW_PLAYER, m.State));
+
             // A failed roll without mustActivate is ignored.
             Scenes.MinionParams.ProbabilityToAttract = -1;
             distractions[0].mustActivate = false;
             Distract(distractions[0], minion);
-            Assert.Equal(FOLLOW_PLAYER, minion.State);
-
-            distractions[0].mustActivate = true;
-            Distract(distractions[0], minion);
-            Assert.Equal(WAIT_EVENT, minion.State);
-            Run("wait 2.1");
             Assert.Equal(FOLLOW_PLAYER, minion.State);
 
             Vector3 before = minion.transform.position;

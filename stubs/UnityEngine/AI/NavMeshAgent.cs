@@ -1,5 +1,7 @@
 // Stand-in for the Unity engine's navigation agent: no navmesh, it walks straight toward its
-// destination on x and z at its speed, stopping within its stopping distance.
+// destination on x and z at its speed, stopping within its stopping distance. A step that
+// reaches the stopping distance arrives: the agent stays there, still and within it, until
+// another destination is set.
 using System;
 
 namespace UnityEngine.AI {
@@ -10,6 +12,7 @@ namespace UnityEngine.AI {
         public Vector3 velocity;
 
         private Vector3? destination;
+        private bool arrived;
 
         public bool pathPending {
             get { return false; }
@@ -26,11 +29,13 @@ namespace UnityEngine.AI {
                     return float.PositiveInfinity;
                 }
                 Vector3 offset = destination.Value - transform.position;
-                return (float)Math.Sqrt(offset.x * offset.x + offset.z * offset.z);
+                float distance = (float)Math.Sqrt(offset.x * offset.x + offset.z * offset.z);
+                return arrived ? Math.Min(distance, stoppingDistance) : distance;
             }
         }
 
         public bool SetDestination(Vector3 target) {
+            arrived = arrived && destination == target;
             destination = target;
             return true;
         }
@@ -44,6 +49,7 @@ namespace UnityEngine.AI {
             Vector3 offset = destination.Value - transform.position;
             var direction = new Vector3(offset.x, 0, offset.z) / remaining;
             float step = Math.Min(speed * deltaTime, remaining - stoppingDistance);
+            arrived = step == remaining - stoppingDistance;
             transform.position += direction * step;
             velocity = direction * (step / deltaTime);
         }

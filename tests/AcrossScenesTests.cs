@@ -123,23 +123,24 @@ namespace GGJ21.Tests {
 
         [Fact]
         public void StateMachinesRunTheirStateUntilRemoved() {
+            // A win fades the summary in through the state machine.
             InGame();
-            CanvasGroup group = new GameObject("Group").AddComponent<CanvasGroup>();
-            var context = new CStateCanvasGroup { CanvasGroup = group, Duration = 0.5f };
-            context.SetState(new CStateCanvasGroupIncreaseAlpha());
-            Assert.Equal(0f, group.alpha);
-            CStateMachinesManager.Inst.AddStateMachine(context);
-            CStateMachinesManager.Inst.AddStateMachine(context);
-            Run("wait 0.3");
-            Assert.InRange(group.alpha, 0.55f, 0.65f);
-            Run("wait 0.3");
-            Assert.Equal(1f, group.alpha);
+            Run("axis 0 1", "wait 6.2", "axis 0 0", "wait 3");
+            CanvasGroup summary = Find<CanvasGroup>();
+            Assert.Single(CStateMachinesManager.Inst.Contexts);
+            Assert.InRange(summary.alpha, 0.2f, 0.8f);
+            Run("wait 0.8");
+            Assert.Equal(1f, summary.alpha);
             Assert.Empty(CStateMachinesManager.Inst.Contexts);
 
+            var context = new CStateCanvasGroup { CanvasGroup = summary, Duration = 0.5f };
             context.SetState(new CStateCanvasGroupDecreaseAlpha());
             CStateMachinesManager.Inst.AddStateMachine(context);
-            Run("wait 0.6");
-            Assert.Equal(0f, group.alpha);
+            CStateMachinesManager.Inst.AddStateMachine(context);
+            Run("wait 0.3");
+            Assert.InRange(summary.alpha, 0.35f, 0.45f);
+            Run("wait 0.3");
+            Assert.Equal(0f, summary.alpha);
             Assert.Empty(CStateMachinesManager.Inst.Contexts);
         }
     }

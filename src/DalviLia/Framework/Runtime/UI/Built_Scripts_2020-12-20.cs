@@ -1041,6 +1041,7 @@ public class CGameManager : MonoBehaviour {
         List<CanvasGroup> results = CGameUI.Inst.FindInCanvas<CanvasGroup>("Summary", true);
         if (results.Count > 0) {
             results[0].gameObject.SetActive(true);
+            FadeInSummary(results[0]);
         }
 
         // For example, 3 found and 0 lost gives "3 slimes found" followed by "None got lost in the
@@ -1073,8 +1074,20 @@ public class CGameManager : MonoBehaviour {
         List<CanvasGroup> results = CGameUI.Inst.FindInCanvas<CanvasGroup>("Summary", true);
         if (results.Count > 0) {
             results[0].gameObject.SetActive(true);
+            FadeInSummary(results[0]);
         }
         CGameUI.Inst.SetTextMeshPro("SummaryText", "All minions were lost...");
+    }
+
+    /// <summary>
+    /// Fade the summary in through the state machine ///
+    /// </summary>
+    private void FadeInSummary(CanvasGroup summary) {
+        CStateCanvasGroup fadeIn = new CStateCanvasGroup();
+        fadeIn.CanvasGroup = summary;
+        fadeIn.Duration = 1f;
+        fadeIn.SetState(new CStateCanvasGroupIncreaseAlpha());
+        CStateMachinesManager.Inst.AddStateMachine(fadeIn);
     }
 
     /// <summary>

@@ -151,6 +151,13 @@ namespace GGJ21.Example {
             riverSound.stopFadeOutonExit = true;
             riverSound.fadeOutTime = 1;
 
+            GameObject cave = Root("Cave", new Vector3(-8, 0.5f, 10));
+            Trigger(cave, 2);
+            CAudioFX caveSound = cave.AddComponent<CAudioFX>();
+            caveSound.audioName = "Cave";
+            caveSound.playOneShot = true;
+            caveSound.stopInmediatelyonExit = true;
+
             Distraction("Attract", new Vector3(10, 0.5f, -8), CDistractionType.ATTRACT);
             Distraction("Scare", new Vector3(16, 0.5f, -8), CDistractionType.SCARE);
             Distraction("Stun", new Vector3(22, 0.5f, -8), CDistractionType.STUN);
@@ -185,7 +192,8 @@ namespace GGJ21.Example {
             CAudioManager manager = Root("AudioManager", Vector3.zero).AddComponent<CAudioManager>();
             manager.sounds = new[] {
                 Sound("Intro Melo", true), Sound("Creditos", true), Sound("Efecto Intro", false),
-                Sound("LostParam1", true), Sound("River", true), Sound("Punch", false), Sound("Hit", false)
+                Sound("LostParam1", true), Sound("River", true), Sound("Punch", false), Sound("Hit", false),
+                Sound("Cave", false)
             };
         }
 

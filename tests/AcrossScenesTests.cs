@@ -76,6 +76,14 @@ namespace GGJ21.Tests {
             Run("wait 0.04");
             Assert.False(Source("River").isPlaying);
 
+            // The cave plays its sound as a one-shot on entry and stops it on exit.
+            player.transform.position = new Vector3(-8, 0.5f, 10);
+            Run("wait 0.04");
+            Assert.True(Source("Cave").isPlaying);
+            player.transform.position = Vector3.zero;
+            Run("wait 0.04");
+            Assert.False(Source("Cave").isPlaying);
+
             zone.play();
             Assert.True(Source("River").isPlaying);
         }

@@ -96,8 +96,14 @@ namespace GGJ21.Tests {
             Run("wait 0.9");
             Assert.Equal(0, first);
             Run("wait 0.2");
-            Assert.True(first > 0);
+            Assert.Equal(1, first);
             Assert.Equal(0, second);
+
+            // Once black, the fade is over: a later fade runs its own callback alone.
+            CLevelHandler.Inst.FadeToBlack(0.1f, () => second++);
+            Run("wait 0.2");
+            Assert.Equal(1, first);
+            Assert.Equal(1, second);
         }
 
         [Fact]

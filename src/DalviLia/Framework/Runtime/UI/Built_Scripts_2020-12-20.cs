@@ -96,9 +96,14 @@ public class CLevelHandler : MonoBehaviour {
                 // If alpha value reach maximum:
                 if (AlphaSpeed2 >= 1) {
                     AlphaSpeed2 = 1f;
+                    // The fade is done: the state goes back to normal with the image still shown,
+                    // and the callbacks are taken off before they run, so each runs once.
+                    State = STATE_NORMAL;
+                    Action Callbacks = OnEffectEnd;
+                    OnEffectEnd = null;
                     // OnEffectEnd is the only way callers learn that the fade to black is done.
                     // FadeToScene relies on it to load the next scene.
-                    OnEffectEnd?.Invoke();
+                    Callbacks?.Invoke();
                     break;
                 }
                 Image.color = new Color(Image.color.r, Image.color.g, Image.color.b, AlphaSpeed2);

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace GGJ21.Tests {
     public class GameSceneTests : GameTest {
-        private const int FOLLOW_PLAYER = 1, GO_EAT = 2, EATING = 3, WAIT_EVENT = 5, WANDER = 7, SCARED = 8, STUNNED = 9, DIE = 10;
+        private const int FOLLOW_PLAYER = 1, GO_EAT = 2, EATING = 3, WAIT_EVENT = 5, WANDER = 7, SCARED = 8, STUNNED = 9, DIE = 10, GO_ENEMY = 12;
 
         [Fact]
         public void GameStartsFadingInWithTwoMinionsBesideThePlayerAndTheMusic() {
@@ -222,6 +222,25 @@ namespace GGJ21.Tests {
             Assert.True(enemy.isDead);
             Assert.Equal(new Vector3(0.8f, 0.8f, 0.8f), enemy.transform.localScale);
             Assert.InRange(CMinionManager.Inst.GetFoundAliveMinions().Single().currentHealth, 1, 24);
+        }
+
+        [Fact]
+        public void AFighterThatWalksAwayIsChasedNotHitFromAfar() {
+            InGame(withEnemy: true);
+            CEnemy enemy = Find<CEnemy>();
+            CMinion minion = Minions()[1];
+            enemy.transform.position = new Vector3(0, 0.5f, -3);
+            Run("wait 1.1");
+            Assert.Equal(90f, minion.currentHealth);
+
+            // The minion that the enemy hits walks away: neither hits the other from afar, each chases the other back.
+            minion.transform.position = new Vector3(0, 0.5f, 10);
+            Run("wait 1");
+            Assert.Equal(90f, minion.currentHealth);
+            Assert.Equal(GO_ENEMY, minion.State);
+            Assert.True(enemy.transform.position.z > -1);
+            Run("wait 1.5");
+            Assert.Equal(80f, minion.currentHealth);
         }
 
         [Fact]

@@ -212,6 +212,11 @@ namespace GGJ21 {
 
         void InAttackEnemy() {
             if (enemyToAttack != null) {
+                // An enemy out of AttackDetectRange is chased again instead of being hit from afar.
+                if (Vector3.Distance(enemyToAttack.transform.position, transform.position) > Params.AttackDetectRange) {
+                    SetState(STATE_GO_ENEMY);
+                    return;
+                }
                 timeSinceAttack += Time.deltaTime;
                 // The first hit waits a full AttackCD, because timeSinceAttack carries over from
                 // the last fight and starts at zero on the first.

@@ -687,6 +687,13 @@ public class CEnemy : MonoBehaviour {
     }
 
     void InAttack() {
+        // A minion that walks out of attackDetectRange is chased again instead of being hit from
+        // afar.
+        if (isAttackingMinion && Vector3.Distance(minionToAttack.transform.position, transform.position) > attackDetectRange) {
+            SetDestination(minionToAttack.transform.position);
+            SetState(STATE_GO_TARGET);
+            return;
+        }
         timeSinceAttack += Time.deltaTime;
         if(timeSinceAttack >= attackCD) {
             Attack();

@@ -160,7 +160,7 @@ namespace GGJ21.Tests {
 
         [Fact]
         public void DistractionsAttractScareAndStunThenTheMinionWanders() {
-            InGame();
+            CPlayer player = InGame();
             CMinion minion = Minions()[0];
             CDistraction[] distractions = FindAll<CDistraction>();
 
@@ -176,20 +176,23 @@ namespace GGJ21.Tests {
             // A failed roll without mustActivate is ignored.
             Scenes.MinionParams.ProbabilityToAttract = -1;
             distractions[0].mustActivate = false;
-            Distract(distractions[0], minion);
+            Distract(distractions[0], minion.transform.position);
             Assert.Equal(FOLLOW_PLAYER, minion.State);
 
+            // A scare behind the minion, which faces the player: it runs away from the scare.
             Vector3 before = minion.transform.position;
-            Distract(distractions[1], minion);
+            Vector3 behind = before + (before - player.transform.position).normalized;
+            Distract(distractions[1], behind);
             Assert.Equal(SCARED, minion.State);
             Run("wait 1");
             Assert.InRange(Vector3.Distance(before, minion.transform.position), 2, 4.1f);
+            Assert.True(Vector3.Distance(behind, minion.transform.position) > 3);
             Run("wait 1.1");
             Assert.Equal(FOLLOW_PLAYER, minion.State);
 
             Run("wait 3");
             before = minion.transform.position;
-            Distract(distractions[2], minion);
+            Distract(distractions[2], minion.transform.position);
             Assert.Equal(STUNNED, minion.State);
             Run("wait 1.9");
             Assert.Equal(before, minion.transform.position);
@@ -197,10 +200,10 @@ namespace GGJ21.Tests {
             Assert.Equal(FOLLOW_PLAYER, minion.State);
         }
 
-        /// Puts the distraction on the minion for two frames, then away.
-        private void Distract(CDistraction distraction, CMinion minion) {
+        /// Puts the distraction at that spot for two frames, then away.
+        private void Distract(CDistraction distraction, Vector3 spot) {
             Vector3 home = distraction.transform.position;
-            distraction.transform.position = minion.transform.position;
+            distraction.transform.position = spot;
             Run("wait 0.04");
             distraction.transform.position = home;
             Run("wait 0.02");

@@ -620,9 +620,9 @@ namespace GGJ21 {
                     timeInEvent = 0;
                     agent.speed = Params.SpeedRunScared;
                     LookAt(currentDistraction.transform.position);
-                    // The flee target is pushDistance behind the minion after it faces the
-                    // distraction, so it runs directly away from the distraction.
-                    var directionToMove = -transform.forward * currentDistraction.pushDistance + transform.position;
+                    // The flee target is pushDistance behind the facing that LookAt just set
+                    // toward the distraction, so it runs directly away from the distraction.
+                    var directionToMove = -(Quaternion.Euler(lookDirection) * Vector3.forward) * currentDistraction.pushDistance + transform.position;
                     StopAgent();
                     SetDestination(directionToMove);
                     break;

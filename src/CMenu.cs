@@ -19,7 +19,7 @@ public class CMenu : MonoBehaviour
     /// </summary>
     public void OnStartGame()
     {
-        CAudioManager.instance.Play("Efecto Intro", true, false);
+        CAudioManager.instance.Play("Efecto Intro", false, false);
         // "Game" must match a scene name in the build settings; the fade takes 2.0 seconds.
         CLevelHandler.Inst.FadeToScene("Game", 2.0f);
     }

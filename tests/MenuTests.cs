@@ -24,10 +24,10 @@ namespace GGJ21.Tests {
         }
 
         [Fact]
-        public void OnStartGameStartsTheIntroEffectMutedAndFadesToTheGame() {
+        public void OnStartGamePlaysTheIntroEffectAndFadesToTheGame() {
             Run("wait 0.02", "call CMenu.OnStartGame");
             Assert.True(Source("Efecto Intro").isPlaying);
-            Assert.Equal(0f, Source("Efecto Intro").volume);
+            Assert.Equal(0.75f, Source("Efecto Intro").volume);
             Assert.Contains("scene Game", Run("wait 2.1"));
         }
 

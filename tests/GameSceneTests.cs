@@ -76,7 +76,7 @@ namespace GGJ21.Tests {
             Run("mouse 360 240", "click 0", "wait 0.02");
             Assert.Equal(1f, player.Seeds);
             Assert.False(input.placingFood);
-            Assert.Equal(new Vector3(2, 0, 0), Find<CFood>().transform.position);
+            Assert.Equal(new Vector3(2, 0.25f, 0), Find<CFood>().transform.position);
             Assert.Single(FindAll<Transform>(), t => t.name.EndsWith("Food(Clone)"));
         }
 

@@ -167,9 +167,7 @@ namespace GGJ21 {
 
                     if (Physics.Raycast(ray, out hit, Mathf.Infinity)) {
                         Vector3 newPosition = hit.point;
-                        // The dropped food goes to height 0, not to floor, and its reach is
-                        // measured from this point, so the check can differ from the preview's.
-                        Vector3 realPosition = new Vector3(newPosition.x, 0, newPosition.z);
+                        Vector3 realPosition = new Vector3(newPosition.x, floor, newPosition.z);
 
                         // A click out of reach does nothing: no seed is spent and placing mode
                         // stays open.

@@ -11,6 +11,7 @@ namespace GGJ21 {
         public float MinSeedHarvest;
         public float MaxSeedHarvest;
         public Double GiveSeedProbability;
+        private bool harvested;
         
         // Start is called before the first frame update
         void Start() {
@@ -26,7 +27,8 @@ namespace GGJ21 {
         void OnTriggerStay(Collider other) {
             // Player contact harvests at once and destroys the plant, so it can yield seeds only
             // once.
-            if (other.CompareTag("Player")) {
+            if (!harvested && other.CompareTag("Player")) {
+                harvested = true;
                 var HarvestedSeeds = GiveSeeds();
                 other.gameObject.GetComponent<CPlayer>().TakeSeeds(HarvestedSeeds);
                 PlantDestroy();

@@ -265,6 +265,11 @@ namespace GGJ21 {
 
         // Estamos yendo hacia la comida
         void InGoEat() {
+            // Food that another minion finished on the way is gone: wander, as InEating does.
+            if (goingFood == null) {
+                SetState(STATE_WANDER);
+                return;
+            }
             AnimateWalking();
             var reach = ReachDestination(Params.FoodDestinationTolerance);
             if (reach) {

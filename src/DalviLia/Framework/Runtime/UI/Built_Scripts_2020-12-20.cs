@@ -742,6 +742,7 @@ public class CEnemy : MonoBehaviour {
 
     void Die() {
         isDead = true;
+        agent.isStopped = true;
         LeanTween.scale(gameObject, transform.localScale * 0.8f, 0.7f);
         SetState(STATE_DIE);
     }

@@ -174,6 +174,7 @@ namespace GGJ21 {
             }
             
             enemyToAttack = who;
+            StopAnimateEating();
             SetState(STATE_ATTACK_ENEMY);
         }
 

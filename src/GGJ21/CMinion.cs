@@ -42,13 +42,13 @@ namespace GGJ21 {
 
         public bool Debug;
 
-        private Vector3 WanderDirection;
+        private Vector3 WanderDestination;
 
         private CDistraction currentDistraction;
 
         private float timeInEvent;
 
-        private Vector3 lookDirection;
+        private Vector3 lookEulerAngles;
 
         private Rigidbody body;
 
@@ -91,12 +91,12 @@ namespace GGJ21 {
 
         // Update is called once per frame
         void Update() {
-            if (lookDirection != Vector3.zero) {
-                // Rotation eases toward lookDirection at RotationSpeed per second; a zero
-                // lookDirection leaves rotation alone, which wander and scared use to stop
+            if (lookEulerAngles != Vector3.zero) {
+                // Rotation eases toward lookEulerAngles at RotationSpeed per second; a zero
+                // lookEulerAngles leaves rotation alone, which wander and scared use to stop
                 // turning.
                 body.transform.rotation =
-                    Quaternion.Slerp(transform.rotation, Quaternion.Euler(lookDirection),
+                    Quaternion.Slerp(transform.rotation, Quaternion.Euler(lookEulerAngles),
                         Time.deltaTime * Params.RotationSpeed);
             }
 
@@ -291,9 +291,9 @@ namespace GGJ21 {
                 SetState(STATE_WANDER);
             }
             else {
-                // Clearing lookDirection keeps the flee facing set on entry from being turned back
-                // toward a target.
-                lookDirection = Vector3.zero;
+                // Clearing lookEulerAngles keeps the flee facing set on entry from being turned
+                // back toward a target.
+                lookEulerAngles = Vector3.zero;
             }
         }
 
@@ -410,12 +410,12 @@ namespace GGJ21 {
 
             if (ReachDestination(Params.DestinationTolerance)) {
                 // El wander era correr en direcciones aleatorias hasta que le peguen
-                GenerateNewWanderDirection();
+                GenerateNewWanderDestination();
             }
 
-            lookDirection = Vector3.zero;
+            lookEulerAngles = Vector3.zero;
             agent.speed = Params.SpeedWander;
-            SetDestination(WanderDirection);
+            SetDestination(WanderDestination);
         }
 
         void InGoEnemy() {
@@ -427,10 +427,10 @@ namespace GGJ21 {
             }
         }
 
-        void LookAt(Vector3 direction) {
-            Vector3 vectorFixedY = GetVector3WithFixedY(direction, transform.position.y);
+        void LookAt(Vector3 target) {
+            Vector3 vectorFixedY = GetVector3WithFixedY(target, transform.position.y);
             Vector3 targetDirection = vectorFixedY - transform.position;
-            lookDirection = Quaternion.LookRotation(targetDirection).eulerAngles;
+            lookEulerAngles = Quaternion.LookRotation(targetDirection).eulerAngles;
         }
 
         void AnimateWalking() {
@@ -583,14 +583,14 @@ namespace GGJ21 {
             return closestEnemy;
         }
 
-        bool ReachDestination(float destinationTolerance, bool ignoreTagliatelle=false) {
+        bool ReachDestination(float destinationTolerance, bool ignoreStoppingDistance=false) {
             // While a path is still being computed, remainingDistance cannot be trusted, so this
             // always reports not reached.
             if (!agent.pathPending) {
                 // With default arguments, arrival needs the agent within its stopping distance and
                 // either pathless or still; otherwise arrival is remainingDistance below the
                 // tolerance.
-                if (!ignoreTagliatelle && agent.remainingDistance <= agent.stoppingDistance) {
+                if (!ignoreStoppingDistance && agent.remainingDistance <= agent.stoppingDistance) {
                     if (!agent.hasPath || agent.velocity.sqrMagnitude == 0f) {
                         return true;
                     }
@@ -606,7 +606,7 @@ namespace GGJ21 {
         void SetState(int newState) {
             switch (newState) {
                 case STATE_WANDER:
-                    GenerateNewWanderDirection();
+                    GenerateNewWanderDestination();
                     timeInWander = 0f;
                     break;
 
@@ -628,9 +628,9 @@ namespace GGJ21 {
                     LookAt(currentDistraction.transform.position);
                     // The flee target is pushDistance behind the facing that LookAt just set
                     // toward the distraction, so it runs directly away from the distraction.
-                    var directionToMove = -(Quaternion.Euler(lookDirection) * Vector3.forward) * currentDistraction.pushDistance + transform.position;
+                    var fleeTarget = -(Quaternion.Euler(lookEulerAngles) * Vector3.forward) * currentDistraction.pushDistance + transform.position;
                     StopAgent();
-                    SetDestination(directionToMove);
+                    SetDestination(fleeTarget);
                     break;
 
                 case STATE_GO_EAT:
@@ -654,10 +654,10 @@ namespace GGJ21 {
             return new Vector3(vectorToFix.x, y, vectorToFix.z);
         }
 
-        void GenerateNewWanderDirection() {
+        void GenerateNewWanderDestination() {
             // insideUnitSphere also scatters the target vertically; the NavMeshAgent resolves it
             // onto the mesh.
-            WanderDirection = transform.position + Random.insideUnitSphere * Params.WanderDistance;
+            WanderDestination = transform.position + Random.insideUnitSphere * Params.WanderDistance;
         }
 
         void GoToFood(CFood food) {

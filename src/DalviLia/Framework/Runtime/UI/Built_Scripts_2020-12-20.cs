@@ -79,23 +79,23 @@ public class CLevelHandler : MonoBehaviour {
         // are kept.
         switch (State) {
             case STATE_FADE_FROM_BLACK:
-                float AlphaSpeed = Image.color.a - FadeFixedAmount;
+                float DecreasedAlpha = Image.color.a - FadeFixedAmount;
                 // If alpha value fades to zero:
-                if(AlphaSpeed <= 0) {
-                    AlphaSpeed = 0f;
+                if(DecreasedAlpha <= 0) {
+                    DecreasedAlpha = 0f;
                     // Going back to STATE_NORMAL hides the overlay image, so the scene shows
                     // through again.
                     SetState(STATE_NORMAL);
                     break;
                 }
-                Image.color = new Color(Image.color.r, Image.color.g, Image.color.b, AlphaSpeed);
+                Image.color = new Color(Image.color.r, Image.color.g, Image.color.b, DecreasedAlpha);
                 break;
 
             case STATE_FADE_TO_BLACK:
-                float AlphaSpeed2 = Image.color.a + FadeFixedAmount;
+                float IncreasedAlpha = Image.color.a + FadeFixedAmount;
                 // If alpha value reach maximum:
-                if (AlphaSpeed2 >= 1) {
-                    AlphaSpeed2 = 1f;
+                if (IncreasedAlpha >= 1) {
+                    IncreasedAlpha = 1f;
                     // The fade is done: the state goes back to normal with the image still shown,
                     // and the callbacks are taken off before they run, so each runs once.
                     State = STATE_NORMAL;
@@ -106,7 +106,7 @@ public class CLevelHandler : MonoBehaviour {
                     Callbacks?.Invoke();
                     break;
                 }
-                Image.color = new Color(Image.color.r, Image.color.g, Image.color.b, AlphaSpeed2);
+                Image.color = new Color(Image.color.r, Image.color.g, Image.color.b, IncreasedAlpha);
                 break;
         }
     }
@@ -612,7 +612,7 @@ public class CEnemy : MonoBehaviour {
     private const int STATE_ATTACK = 3;
     private const int STATE_DIE = 4;
 
-    private Vector3 WanderDirection;
+    private Vector3 WanderDestination;
     private NavMeshAgent agent;
     private CMinion minionToAttack;
 
@@ -620,7 +620,7 @@ public class CEnemy : MonoBehaviour {
     private float timeSinceAttack;
     public bool isDead = false;
     private Animator anim;
-    private Vector3 lookDirection = new Vector3();
+    private Vector3 lookEulerAngles = new Vector3();
     private Rigidbody body;
     public float rotationSpeed;
 
@@ -635,11 +635,10 @@ public class CEnemy : MonoBehaviour {
 
     // Update is called once per frame
     void Update() {
-        // lookDirection holds Euler angles, not a vector to face. Vector3.zero means no rotation
-        // is wanted.
-        if(lookDirection != Vector3.zero) 
+        // A zero lookEulerAngles means no rotation is wanted.
+        if(lookEulerAngles != Vector3.zero) 
         {
-            body.transform.rotation = Quaternion.Slerp(this.transform.rotation, Quaternion.Euler(lookDirection), Time.deltaTime * rotationSpeed);
+            body.transform.rotation = Quaternion.Slerp(this.transform.rotation, Quaternion.Euler(lookEulerAngles), Time.deltaTime * rotationSpeed);
         }
 
         // STATE_STAND and STATE_DIE have no case here, so an enemy in those states neither moves
@@ -659,7 +658,7 @@ public class CEnemy : MonoBehaviour {
 
     void InWander() {
         if (ReachDestination()) {
-            GenerateNewWanderDirection();
+            GenerateNewWanderDestination();
         }
 
         // Each frame the enemy looks for the closest live minion within attackDetectRange. If it
@@ -672,7 +671,7 @@ public class CEnemy : MonoBehaviour {
             SetState(STATE_GO_TARGET);
         } else {
             agent.speed = speedWander;
-            SetDestination(WanderDirection);
+            SetDestination(WanderDestination);
         }
     }
 
@@ -704,11 +703,11 @@ public class CEnemy : MonoBehaviour {
         }
     }
 
-    void LookAt(Vector3 direction) {
+    void LookAt(Vector3 target) {
         // Using the enemy's own y makes the enemy turn only around the vertical axis, even when
         // the target is higher or lower.
-        Vector3 directionToFace = GetVector3WithFixedY(direction, transform.position.y)  - transform.position;
-        lookDirection = Quaternion.LookRotation(directionToFace).eulerAngles;
+        Vector3 directionToFace = GetVector3WithFixedY(target, transform.position.y)  - transform.position;
+        lookEulerAngles = Quaternion.LookRotation(directionToFace).eulerAngles;
     }
 
     Vector3 GetVector3WithFixedY (Vector3 vectorToFix, float y) 
@@ -747,10 +746,10 @@ public class CEnemy : MonoBehaviour {
         SetState(STATE_DIE);
     }
 
-    void GenerateNewWanderDirection() {
-        // This is a target point, not a direction. It is a random spot anywhere within a sphere of
-        // radius wanderDistance around the enemy, so y can change too.
-        WanderDirection = transform.position + UnityEngine.Random.insideUnitSphere * wanderDistance;
+    void GenerateNewWanderDestination() {
+        // A random spot anywhere within a sphere of radius wanderDistance around the enemy, so y
+        // can change too.
+        WanderDestination = transform.position + UnityEngine.Random.insideUnitSphere * wanderDistance;
     }
 
     CMinion GetClosestMinion() {
@@ -806,9 +805,9 @@ public class CEnemy : MonoBehaviour {
     void SetState(int newState) {
         switch (newState) {
             case STATE_WANDER:
-                // A zero lookDirection stops the turning in Update, so a wandering enemy keeps the
-                // rotation it last had.
-                lookDirection = Vector3.zero;
+                // A zero lookEulerAngles stops the turning in Update, so a wandering enemy keeps
+                // the rotation it last had.
+                lookEulerAngles = Vector3.zero;
                 break;
             case STATE_ATTACK:
                 // Starting the timer at attackCD makes the first attack land on the frame the
@@ -986,7 +985,7 @@ public class CGameManager : MonoBehaviour {
 
     public GameObject Player;
 
-    private bool gameLost;
+    private bool gameEnded;
     private float timeSinceGameStart;
 
     /// <summary>
@@ -1040,10 +1039,10 @@ public class CGameManager : MonoBehaviour {
     /// Player reach goal ///
     /// </summary>
     private void ReachGoal() {
-        // gameLost is set both when winning and when losing, so whichever fade starts first blocks
+        // gameEnded is set both when winning and when losing, so whichever fade starts first blocks
         // the other from starting.
-        if (!gameLost) {
-            gameLost = true;
+        if (!gameEnded) {
+            gameEnded = true;
             CLevelHandler.Inst.FadeToWhite(3f, OnWhiteEnded);
         }
     }
@@ -1075,8 +1074,8 @@ public class CGameManager : MonoBehaviour {
     /// Game lost ///
     /// </summary>
     private void GameOver() {
-        if (!gameLost) {
-            gameLost = true;
+        if (!gameEnded) {
+            gameEnded = true;
             CLevelHandler.Inst.FadeToWhite(3f, OnWhiteEndedGameOver);
         }
     }

@@ -177,26 +177,26 @@ public class CAudioManager : MonoBehaviour
     public IEnumerator FadeOutSoundRoutine(string sound, float fadingTime, Func<float, float, float, float> Interpolate)
     {
         // Starts from the current volume, so a fade begun mid-fade has no jump.
-        Sound Sound = Array.Find(sounds, item => item.name == sound);
-        if (Sound == null)
+        Sound s = Array.Find(sounds, item => item.name == sound);
+        if (s == null)
         {
             Debug.LogWarning("Sound: " + sound + " not found!");
             yield break;
 
         }
 
-        float startVolume = Sound.source.volume;
+        float startVolume = s.source.volume;
         float frameCount = fadingTime / Time.deltaTime;
         float framesPassed = 0;
 
         while (framesPassed <= frameCount)
         {
             float parameter = framesPassed++ / frameCount;
-            Sound.source.volume = Interpolate(startVolume, 0, parameter);
+            s.source.volume = Interpolate(startVolume, 0, parameter);
 
             yield return null;
         }
-        Sound.source.volume = 0;
+        s.source.volume = 0;
 
     }
 }

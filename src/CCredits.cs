@@ -25,13 +25,13 @@ public class CCredits : MonoBehaviour
         CAudioManager.instance.FadeOutSound("Intro Melo", 2, Mathf.SmoothStep);
         CAudioManager.instance.FadeInSound("Creditos", 2f, Mathf.SmoothStep);
        
-        foreach (GameObject Object in thingsToHIde)
+        foreach (GameObject thing in thingsToHIde)
         {
-            Object.SetActive(false);
+            thing.SetActive(false);
         }
-        foreach (GameObject Object in thingsToShow)
+        foreach (GameObject thing in thingsToShow)
         {
-            Object.SetActive(true);
+            thing.SetActive(true);
         }
     }
     public void HideCredits()
@@ -40,13 +40,13 @@ public class CCredits : MonoBehaviour
          CAudioManager.instance.FadeInSound("Intro Melo", 2f, Mathf.SmoothStep);
        
         // Reverses ShowCredits, so both lists must stay the same between the two calls.
-        foreach (GameObject Object in thingsToHIde)
+        foreach (GameObject thing in thingsToHIde)
         {
-            Object.SetActive(true);
+            thing.SetActive(true);
         }
-        foreach (GameObject Object in thingsToShow)
+        foreach (GameObject thing in thingsToShow)
         {
-            Object.SetActive(false);
+            thing.SetActive(false);
         }
     }
 }

@@ -25,9 +25,9 @@ namespace GGJ21 {
         }
 
         [Conditional("DEBUG")]
-        void Log<T>(T dynamic) {
+        void Log<T>(T message) {
             if (Debug) {
-                UnityEngine.Debug.Log(dynamic);
+                UnityEngine.Debug.Log(message);
             }
         }
 

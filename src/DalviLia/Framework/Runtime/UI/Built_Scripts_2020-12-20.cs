@@ -333,11 +333,11 @@ namespace DalviLia.Framework.Runtime.UI {
         }
 
         public void OnUpdate(CContext context) {
-            CStateCanvasGroup context2 = (CStateCanvasGroup) context;
+            CStateCanvasGroup canvasGroupContext = (CStateCanvasGroup) context;
             // Update Alpha
-            context2.CanvasGroup.alpha -= Time.deltaTime / context2.Duration;
+            canvasGroupContext.CanvasGroup.alpha -= Time.deltaTime / canvasGroupContext.Duration;
             // When 0
-            if (context2.CanvasGroup.alpha <= 0) {
+            if (canvasGroupContext.CanvasGroup.alpha <= 0) {
                 // Remove from manager
                 CStateMachinesManager.Inst.RemoveStateMachine(context);
             }
@@ -366,11 +366,11 @@ namespace DalviLia.Framework.Runtime.UI {
         }
 
         public void OnUpdate(CContext context) {
-            CStateCanvasGroup context2 = (CStateCanvasGroup) context;
+            CStateCanvasGroup canvasGroupContext = (CStateCanvasGroup) context;
             // Update alpha
-            context2.CanvasGroup.alpha += Time.deltaTime / ((CStateCanvasGroup)context).Duration;
+            canvasGroupContext.CanvasGroup.alpha += Time.deltaTime / canvasGroupContext.Duration;
             // When done
-            if (context2.CanvasGroup.alpha == 1) {
+            if (canvasGroupContext.CanvasGroup.alpha == 1) {
                 // Removing the context stops all further updates, so the fade ends here with alpha
                 // at 1.
                 CStateMachinesManager.Inst.RemoveStateMachine(context);

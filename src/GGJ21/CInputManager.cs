@@ -40,9 +40,6 @@ namespace GGJ21 {
 
         // Update is called once per frame
         void Update() {
-            bool quit = Input.GetKeyDown(KeyCode.Escape);
-
-
             FoodMechanic();
         }
 
@@ -64,7 +61,7 @@ namespace GGJ21 {
                     var playerPosition = player.transform.position;
                     // Create a ray from the mouse cursor on screen in the direction of the camera.
                     Vector3 cursorScreenPosition = UnityEngine.Input.mousePosition;
-                    Ray ray = Camera.main.gameObject.GetComponent<Camera>().ScreenPointToRay(cursorScreenPosition);
+                    Ray ray = Camera.main.ScreenPointToRay(cursorScreenPosition);
 
                     // Create a RaycastHit variable to store the hit data.
                     RaycastHit hit;
@@ -118,7 +115,7 @@ namespace GGJ21 {
                     var playerPosition = player.transform.position;
                     // Create a ray from the mouse cursor on screen in the direction of the camera.
                     Vector3 cursorScreenPosition = UnityEngine.Input.mousePosition;
-                    Ray ray = Camera.main.gameObject.GetComponent<Camera>().ScreenPointToRay(cursorScreenPosition);
+                    Ray ray = Camera.main.ScreenPointToRay(cursorScreenPosition);
 
                     // Create a RaycastHit variable to store the hit data.
                     RaycastHit hit;
@@ -160,7 +157,7 @@ namespace GGJ21 {
                 if (Input.GetMouseButtonDown(0) && player.Seeds > 0) {
                     // Create a ray from the mouse cursor on screen in the direction of the camera.
                     Vector3 cursorScreenPosition = UnityEngine.Input.mousePosition;
-                    Ray ray = Camera.main.gameObject.GetComponent<Camera>().ScreenPointToRay(cursorScreenPosition);
+                    Ray ray = Camera.main.ScreenPointToRay(cursorScreenPosition);
 
                     // Create a RaycastHit variable to store the hit data.
                     RaycastHit hit;

@@ -272,8 +272,7 @@ namespace GGJ21 {
                 return;
             }
             AnimateWalking();
-            var reach = ReachDestination(Params.FoodDestinationTolerance);
-            if (reach) {
+            if (ReachDestination(Params.FoodDestinationTolerance)) {
                 SetState(STATE_EATING);
             }
             else {
@@ -347,8 +346,7 @@ namespace GGJ21 {
         // Estamos siguiendo al familiar
         void InFollowFamiliar() {
             if (assignedFamiliar != null) {
-                var familiarAgentSpeed = assignedFamiliar.GetComponent<NavMeshAgent>().speed;
-                agent.speed = familiarAgentSpeed;
+                agent.speed = assignedFamiliar.GetComponent<NavMeshAgent>().speed;
                 SetDestination(assignedFamiliar.transform.position);
             }
             else {
@@ -360,8 +358,7 @@ namespace GGJ21 {
 
         // Estado de ir hacia el evento
         void InGoEvent() {
-            var reach = ReachDestination(Params.DestinationTolerance);
-            if (reach) {
+            if (ReachDestination(Params.DestinationTolerance)) {
                 SetState(STATE_GO_WAIT_EVENT);
             }
             else {

@@ -43,9 +43,7 @@ namespace GGJ21 {
 
         public void SpawnMinions(List<(Vector3 position, string resourceName)> positionsAndResources) {
             foreach (var item in positionsAndResources) {
-                var position = item.Item1;
-                var resourceName = item.Item2;
-                SpawnMinion(position, resourceName);
+                SpawnMinion(item.position, item.resourceName);
             }
         }
 

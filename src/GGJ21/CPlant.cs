@@ -29,8 +29,7 @@ namespace GGJ21 {
             // once.
             if (!harvested && other.CompareTag("Player")) {
                 harvested = true;
-                var HarvestedSeeds = GiveSeeds();
-                other.gameObject.GetComponent<CPlayer>().TakeSeeds(HarvestedSeeds);
+                other.gameObject.GetComponent<CPlayer>().TakeSeeds(GiveSeeds());
                 PlantDestroy();
             }
         }

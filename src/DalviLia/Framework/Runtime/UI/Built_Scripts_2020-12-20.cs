@@ -419,7 +419,7 @@ namespace DalviLia.Framework.Runtime.StateMachine {
 
     }
 }
-/* Assets/GGJ21/Scripts/CStateManagementManager.cs */
+/* Assets/GGJ21/Scripts/CStateMachinesManager.cs */
 
 namespace DalviLia.Framework.Runtime.StateMachine {
     public class CStateMachinesManager : MonoBehaviour {
@@ -820,7 +820,7 @@ public class CEnemy : MonoBehaviour {
     }
 }
 }
-/* CElveManager.cs */
+/* CEnemyManager.cs */
 
 namespace GGJ21 {
     internal class CEnemyManager : MonoBehaviour {
@@ -927,7 +927,7 @@ namespace GGJ21 {
         }
     }
 }
-/* CFamiliarParam.cs */
+/* CFamiliarParameters.cs */
 
 namespace GGJ21 {
     [CreateAssetMenu(fileName = "Data", menuName = "ScriptableObjects/CFamiliarParametersScriptableObject", order = 1)]
